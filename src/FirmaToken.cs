@@ -9,7 +9,6 @@ using System.Security.Cryptography.X509Certificates;
 using Org.BouncyCastle.X509; 
 using Org.BouncyCastle.Ocsp;
 using System.Windows.Forms;
-using AlleVel.wssPuntoFirmaLocalHost;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using iTextSharp.text.xml;
@@ -104,15 +103,15 @@ namespace AlleVel
             apr.Location = Location;
             apr.Acro6Layers = true;
             apr.Render = PdfSignatureAppearance.SignatureRender.GraphicAndDescription;
-            PdfSignature dic = new PdfSignature(PdfName.ADOBE_PPKMS, PdfName.ADBE_PKCS7_SHA1);
+            PdfSignature dic = new PdfSignature(PdfName.AdobePpkms, PdfName.AdbePkcs7Sha1);
             dic.Date = new iTextSharp.text.pdf.PdfDate(apr.SignDate);
-            dic.Name = PdfPKCS7.GetSubjectFields(chain[0]).GetField("CN"); // This name will be used as the field name of the new digital signature field.
+            dic.Name = PdfPkcs7.GetSubjectFields(chain[0]).GetField("CN"); // This name will be used as the field name of the new digital signature field.
             if (apr.Reason != null) dic.Reason = apr.Reason;
             if (apr.Location != null) dic.Location = apr.Location;
             apr.CryptoDictionary = dic;
             int csize = 4000;
-            Hashtable exc = new Hashtable();
-            exc[PdfName.CONTENTS] = csize * 2 + 2;
+            System.util.NullValueDictionary<PdfName, int> exc = new System.util.NullValueDictionary<PdfName, int>();
+            exc[PdfName.Contents] = csize * 2 + 2;
             apr.PreClose(exc);
 
 
@@ -130,7 +129,7 @@ namespace AlleVel
             PdfDictionary dic2 = new PdfDictionary();
 
             System.Array.Copy(pk, 0, outc, 0, pk.Length);
-            dic2.Put(PdfName.CONTENTS, new PdfString(outc).SetHexWriting(true));
+            dic2.Put(PdfName.Contents, new PdfString(outc).SetHexWriting(true));
             apr.Close(dic2);
         }
 

@@ -7,6 +7,20 @@ namespace AlleVel.wssDelPuntoFirma {
     using System.Xml.Serialization;
     
     
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.7.2612.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Web.Services.WebServiceBindingAttribute(Name="wssDelPuntoFirmaSoap", Namespace="http://www.calmezo.cl/wssDelPuntoFirma")]
+    public partial class wssDelPuntoFirma : Microsoft.Web.Services3.WebServicesClientProtocol {
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.calmezo.cl/wssDelPuntoFirma/SolicitaFirma", RequestNamespace="http://www.calmezo.cl/wssDelPuntoFirma", ResponseNamespace="http://www.calmezo.cl/wssDelPuntoFirma", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public RespSoliFir SolicitaFirma(RespFirmHuell RespFirmHuell) {
+            object[] results = this.Invoke("SolicitaFirma", new object[] {
+                        RespFirmHuell});
+            return ((RespSoliFir)(results[0]));
+        }
+    }
+    
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.7.2612.0")]
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
