@@ -253,6 +253,7 @@ namespace AlleVel
 
         private void PrivateMessage_FormClosing(object sender, FormClosingEventArgs e)
         {
+            readingInProgress = false;
             PuntoFirma.arrOUsers.Remove(strUser);
             bw.CancelAsync();
             bw.Dispose();
