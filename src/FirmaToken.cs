@@ -103,7 +103,7 @@ namespace AlleVel
             apr.Location = Location;
             apr.Acro6Layers = true;
             apr.Render = PdfSignatureAppearance.SignatureRender.GraphicAndDescription;
-            PdfSignature dic = new PdfSignature(PdfName.AdobePpkms, PdfName.AdbePkcs7Sha1);
+            PdfSignature dic = new PdfSignature(PdfName.AdobePpkms, PdfName.AdbePkcs7Detached);
             dic.Date = new iTextSharp.text.pdf.PdfDate(apr.SignDate);
             dic.Name = PdfPkcs7.GetSubjectFields(chain[0]).GetField("CN"); // This name will be used as the field name of the new digital signature field.
             if (apr.Reason != null) dic.Reason = apr.Reason;
@@ -115,15 +115,14 @@ namespace AlleVel
             apr.PreClose(exc);
 
 
-            HashAlgorithm sha = new SHA1CryptoServiceProvider();
+            MemoryStream rango = new MemoryStream();
             Stream s = apr.RangeStream;
             int read = 0;
             byte[] buff = new byte[8192];
             while ((read = s.Read(buff, 0, 8192)) > 0)
-                sha.TransformBlock(buff, 0, read, buff, 0);
-            sha.TransformFinalBlock(buff, 0, 0);
+                rango.Write(buff, 0, read);
 
-            byte[] pk = SignMsg(sha.Hash, Certificate, false);
+            byte[] pk = SignMsg(rango.ToArray(), Certificate, true);
             byte[] outc = new byte[csize];
 
             PdfDictionary dic2 = new PdfDictionary();
@@ -139,6 +138,7 @@ namespace AlleVel
             SignedCms signedCms = new SignedCms(contentInfo, Detached);
             CmsSigner signer = new CmsSigner(SignerCertificate);
             signer.IncludeOption = X509IncludeOption.EndCertOnly;
+            signer.DigestAlgorithm = new Oid("2.16.840.1.101.3.4.2.1"); // SHA-256
             signedCms.ComputeSignature(signer, false);
             return signedCms.Encode();
         }

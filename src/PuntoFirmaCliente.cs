@@ -88,7 +88,7 @@ namespace AlleVel
             {
                 if (CapturaHuella())
                 {
-                    img_huella_64 = Imagen();
+                    this.InvokeFrmLH<PrivateMessageSG>(f => img_huella_64 = Imagen());
 
                 }
             }
@@ -255,8 +255,8 @@ namespace AlleVel
         {
             readingInProgress = false;
             PuntoFirma.arrOUsers.Remove(strUser);
-            bw.CancelAsync();
-            bw.Dispose();
+            bw?.CancelAsync();
+            bw?.Dispose();
             Dispose();
         }
 
@@ -264,8 +264,8 @@ namespace AlleVel
         {
             readingInProgress = false;
             InsertProcFirma();
-            bw.CancelAsync();
-            bw.Dispose();
+            bw?.CancelAsync();
+            bw?.Dispose();
             Close();
             Dispose();
 
@@ -288,6 +288,7 @@ namespace AlleVel
                     }
                     else
                     {
+                        MessageBox.Show("Firma Erronea Huella dactilar no capturada", "Validacion", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         break;
                     }
 

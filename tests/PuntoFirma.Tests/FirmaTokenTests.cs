@@ -117,6 +117,7 @@ namespace AlleVel.Tests
             string nombre = Assert.Single(campos.GetSignatureNames());
             PdfPkcs7 firma = campos.VerifySignature(nombre);
             Assert.True(firma.Verify());
+            Assert.Equal("SHA256", firma.GetHashAlgorithm());
             Assert.Equal(new Org.BouncyCastle.Math.BigInteger(cert.Vigente, 16), firma.SigningCertificate.SerialNumber);
             Assert.Equal("Aprobado", firma.Reason);
             Assert.Equal("Santiago", firma.Location);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -48,6 +49,7 @@ namespace AlleVel.Tests
     public class HuellaTests : IClassFixture<ServicioEnMarcha>
     {
         readonly ServicioEnMarcha servicio;
+        readonly List<string> avisos = new List<string>();
 
         public HuellaTests(ServicioEnMarcha servicio)
         {
@@ -67,7 +69,8 @@ namespace AlleVel.Tests
         }
 
         // Runs the start's "huella" for the given documents, with the reader on the given image,
-        // presses the button once the dialog is ready and gives the dialog after Main has ended.
+        // presses the button once the dialog is ready, answers the message boxes into avisos
+        // and gives the dialog after Main has ended.
         PrivateMessageSG Huella(string imagen, string boton, params int[] documentos)
         {
             string solicitudes = Path.Combine(servicio.Carpeta, Guid.NewGuid().ToString("N") + ".xml");
@@ -88,8 +91,14 @@ namespace AlleVel.Tests
                 Thread.Sleep(1000);
             dialogo.BeginInvoke((Action)(() => ((Button)dialogo.Controls[boton]).PerformClick()));
 
-            bool terminado = hilo.Join(10000);
-            // Message boxes would keep the dialog's thread, and so the tests' AppDomain, from ending.
+            for (int i = 0; i < 20 && !hilo.Join(500); i++)
+                foreach (Form aviso in Application.OpenForms.Cast<Form>().Where(f => f != dialogo && f.Visible).ToList())
+                {
+                    avisos.Add(aviso.Text);
+                    aviso.BeginInvoke((Action)aviso.Close);
+                }
+            bool terminado = hilo.Join(0);
+            // Any form left open would keep the dialog's thread, and so the tests' AppDomain, from ending.
             while (!hilo.Join(500))
                 foreach (Form abierto in Application.OpenForms.Cast<Form>().ToList())
                     abierto.BeginInvoke((Action)abierto.Close);
@@ -122,6 +131,7 @@ namespace AlleVel.Tests
 
             Assert.False(File.Exists(Recibida(201, ".xml")));
             Assert.False(File.Exists(Recibida(202, ".xml")));
+            Assert.Equal(new[] { "Validacion" }, avisos);
         }
 
         [Fact]
@@ -132,6 +142,31 @@ namespace AlleVel.Tests
             Thread lectura = (Thread)typeof(PrivateMessageSG).GetField("m_readingThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialogo);
             Assert.True(lectura.Join(5000));
             Assert.False(File.Exists(Recibida(301, ".xml")));
+        }
+
+        [Fact]
+        public void CerrarSinSolicitudesNoFalla()
+        {
+            Exception error = null;
+            Thread hilo = new Thread(() =>
+            {
+                try
+                {
+                    using (PrivateMessageSG dialogo = new PrivateMessageSG("usuario"))
+                    {
+                        dialogo.Show();
+                        dialogo.Close();
+                    }
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+            });
+            hilo.SetApartmentState(ApartmentState.STA);
+            hilo.Start();
+            Assert.True(hilo.Join(10000));
+            Assert.Null(error);
         }
 
         [Fact]
