@@ -128,7 +128,7 @@ namespace AlleVel
 
             Int32 iError;
             SecuGen.FDxSDKPro.Windows.SGFPMDeviceName device_name = SecuGen.FDxSDKPro.Windows.SGFPMDeviceName.DEV_UNKNOWN;
-            int device_id = 597;
+            int device_id = (Int32)SecuGen.FDxSDKPro.Windows.SGFPMPortAddr.USB_AUTO_DETECT;
 
             device_name = SecuGen.FDxSDKPro.Windows.SGFPMDeviceName.DEV_FDU03;
 
@@ -193,7 +193,7 @@ namespace AlleVel
                     return false;
                 }
                 int errorCode = this.m_FPM.GetImage(buffer);
-                if (errorCode == 0)
+                if (errorCode == (Int32)SecuGen.FDxSDKPro.Windows.SGFPMError.ERROR_NONE)
                 {
                     this.m_FPM.GetImageQuality(this.m_ImageWidth, this.m_ImageHeight, buffer, ref num2);
 

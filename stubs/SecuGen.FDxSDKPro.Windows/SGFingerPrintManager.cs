@@ -11,6 +11,7 @@ namespace SecuGen.FDxSDKPro.Windows
 {
     public enum SGFPMError { ERROR_NONE = 0, ERROR_NO_FINGER = 1 }
     public enum SGFPMDeviceName { DEV_UNKNOWN, DEV_FDU03 }
+    public enum SGFPMPortAddr { USB_AUTO_DETECT = 0x255 }
     public enum SGFPMSecurityLevel { NORMAL }
     public enum SGFPMTemplateFormat { ANSI378 }
     public enum SGFPMFingerPosition { UNKNOWN }
