@@ -182,12 +182,11 @@ namespace AlleVel
 
         private Boolean CapturaHuella()
         {
-            bool flag = false;
+            bool captured = false;
             try
             {
                 byte[] buffer = new byte[(this.m_ImageWidth * this.m_ImageHeight)];
-                int num = 0;
-                int num2 = 0;
+                int quality = 0;
                 if (!this.m_DeviceOpened)
                 {
                     return false;
@@ -195,7 +194,7 @@ namespace AlleVel
                 int errorCode = this.m_FPM.GetImage(buffer);
                 if (errorCode == (Int32)SecuGen.FDxSDKPro.Windows.SGFPMError.ERROR_NONE)
                 {
-                    this.m_FPM.GetImageQuality(this.m_ImageWidth, this.m_ImageHeight, buffer, ref num2);
+                    this.m_FPM.GetImageQuality(this.m_ImageWidth, this.m_ImageHeight, buffer, ref quality);
 
                     PictureBox p = new PictureBox();
                     this.DrawImage(buffer, p);
@@ -205,28 +204,28 @@ namespace AlleVel
 
                     SecuGen.FDxSDKPro.Windows.SGFPMFingerInfo info = new SecuGen.FDxSDKPro.Windows.SGFPMFingerInfo();
                     info.FingerNumber = SecuGen.FDxSDKPro.Windows.SGFPMFingerPosition.UNKNOWN;
-                    info.ImageQuality = (short)num2;
+                    info.ImageQuality = (short)quality;
                     info.ImpressionType = (short)SecuGen.FDxSDKPro.Windows.SGFPMImpressionType.SG_IMPTYPE_LP;
                     info.ViewNumber = 1;
 
-                    flag = true;
+                    captured = true;
                 }
                 else
                 {
-                    flag = false;
+                    captured = false;
                 }
-                return flag;
+                return captured;
             }
             catch
             {
-                return flag;
+                return captured;
             }
 
         }
 
         private void DrawImage(byte[] imgData, PictureBox picBox)
         {
-            int num4;
+            int gray;
 
             Bitmap image = new Bitmap(this.m_ImageWidth, this.m_ImageHeight);
             picBox.Image = image;
@@ -235,8 +234,8 @@ namespace AlleVel
             {
                 for (int j = 0; j < image.Height; j++)
                 {
-                    num4 = imgData[(j * this.m_ImageWidth) + i];
-                    image.SetPixel(i, j, Color.FromArgb(num4, num4, num4));
+                    gray = imgData[(j * this.m_ImageWidth) + i];
+                    image.SetPixel(i, j, Color.FromArgb(gray, gray, gray));
                 }
             }
             picBox.Refresh();
