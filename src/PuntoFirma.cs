@@ -9,7 +9,7 @@ namespace AlleVel
 {
     static class PuntoFirma
     {
-        public static string strWssDelMensajes = Comun.getAppSettings("wssDelPuntoFirma");
+        public static string strWssDelPuntoFirma = Comun.getAppSettings("wssDelPuntoFirma");
         public static List<string> arrOUsers = new List<string>();
 
         [STAThread]

@@ -247,7 +247,7 @@ namespace AlleVel
         {
             this.Hide();
             this.Text = strUser;
-            wss.Url = PuntoFirma.strWssDelMensajes;
+            wss.Url = PuntoFirma.strWssDelPuntoFirma;
         }
 
         private void PrivateMessage_FormClosing(object sender, FormClosingEventArgs e)
